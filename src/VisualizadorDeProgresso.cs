@@ -104,7 +104,7 @@ public class VisualizadorDeProgresso : MonoBehaviour
         // Re-read each frame so layout changes to the background width are followed.
         tamanhoFundo = fundo.sizeDelta.x;
 
-        tempo += Time.deltaTime / duracaoTotal;
+        tempo += Time.unscaledDeltaTime / duracaoTotal; // Unscaled: the window opens with the game stopped.
 
         // Lerp clamps tempo above 1, so distancia stops at distanciaFinal.
         distancia = Mathf.Lerp(0, distanciaFinal, tempo);

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Obstaculo : MonoBehaviour
+{
+    public Color cor; // Set by Bloco.DefinirCor with the material's colour
+}
