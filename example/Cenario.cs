@@ -112,7 +112,7 @@ public class Cenario
         c.loja.textoTitulo = Filho<TextMeshProUGUI>("Titulo", c.loja.transform);
         c.loja.conteudo = Objeto("Conteudo", c.loja.transform).transform;
         c.loja.prefabBotao = c.BotaoItem();
-        c.loja.secoes = new[] { Secao<SkinDeJogador>("Skins", 0, 0, 30, 80, 1000), Secao<SkinDeRastro>("Rastros", 4, 0, 40, 120, 300) };
+        c.loja.secoes = new[] { Secao<SkinDeJogador>("Skins", 0, 0, 1, 30, 1000), Secao<SkinDeRastro>("Rastros", 4, 0, 40, 120, 300) };
 
         foreach (GameObject raiz in raizes) raiz.SetActive(true);
         // The scene opens on the main menu.
@@ -215,11 +215,14 @@ public class Cenario
     public List<Bloco> Blocos() => mapa.Cast<Transform>().Select(t => t.GetComponent<Bloco>()).ToList();
     public List<BotaoItemLoja> Botoes() => loja.conteudo.Cast<Transform>().Select(t => t.GetComponent<BotaoItemLoja>()).ToList();
 
-    // A window's button closes its window and calls the game.
-    void Botao(Action acao)
+    // A window's button, there only while its window is open: closes the window and calls the game.
+    string Botao(Action acao, params string[] janelas)
     {
-        foreach (Transform janela in GameManager.main.transform) UnityEngine.Object.Destroy(janela.gameObject);
+        Transform janela = janelas.Select(j => GameManager.main.transform.Find(j + "(Clone)")).FirstOrDefault(j => j);
+        if (!janela) return "não há a janela " + string.Join(" nem ", janelas);
+        UnityEngine.Object.Destroy(janela.gameObject);
         acao();
+        return null;
     }
 
     /// <summary>Runs one command, then a frame, and tells what a player would see.</summary>
@@ -231,14 +234,15 @@ public class Cenario
         int comNumeros = new[] { "barra" }.Contains(p[0]) ? 2 : new[] { "rodar", "modo", "bloco", "arrastar", "secao", "item" }.Contains(p[0]) ? 1 : 0;
         if (n.Count < comNumeros || n.Take(comNumeros).Contains(null)) return "falta um número: " + linha;
         GameManager jogo = GameManager.main;
+        string recusa = null;
         switch (p[0])
         {
-            case "jogar": Botao(jogo.NovoJogo); break;
+            case "jogar": recusa = Botao(jogo.NovoJogo, "Menu Principal"); break;
             case "pausar": jogo.PausarJogo(); break;
-            case "continuar": Botao(jogo.DespausarJogo); break;
-            case "reviver": Botao(jogo.RecomecarJogo); break;
-            case "encerrar": Botao(jogo.FimDeJogo); break;
-            case "menu": Botao(jogo.MenuPrincipal); break;
+            case "continuar": recusa = Botao(jogo.DespausarJogo, "Pause"); break;
+            case "reviver": recusa = Botao(jogo.RecomecarJogo, "Anuncio"); break;
+            case "encerrar": recusa = Botao(jogo.FimDeJogo, "Anuncio"); break;
+            case "menu": recusa = Botao(jogo.MenuPrincipal, "Fim de Jogo", "Pause"); break;
             case "modo": jogo.DefinirModoDeJogo((int)n[0]); break;
             case "reiniciar": jogo.ReiniciarPosicoes(); break;
             case "limpar": ControleDeDados.main.LimparDados(); break;
@@ -279,6 +283,7 @@ public class Cenario
                 return texto;
             default: return "comando desconhecido: " + p[0];
         }
+        if (recusa != null) return recusa;
         Cena.RodarQuadro(Quadro);
         return Estado();
     }

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class Jogador : MonoBehaviour
@@ -59,6 +60,21 @@ public class Jogador : MonoBehaviour
         vivo = false;
     }
 
+    // The shake plays out before the game stops, since it runs on scaled time
+    IEnumerator Morrer()
+    {
+        ControleDeCamera.main.TremerTela(forcaTremor, duracaoTremor);
+        for (float tempo = 0; tempo < duracaoTremor; tempo += Time.deltaTime)
+        {
+            yield return null;
+        }
+
+        // The revive offer only when it can be paid
+        GameManager jogo = GameManager.main;
+        if (jogo.Cristais >= jogo.custoReviver) jogo.TelaDeAnuncio();
+        else jogo.FimDeJogo();
+    }
+
     void OnTriggerEnter(Collider outro)
     {
         if (!vivo) return;
@@ -72,10 +88,7 @@ public class Jogador : MonoBehaviour
         else if (outro.GetComponent<Obstaculo>())
         {
             vivo = false;
-            ControleDeCamera.main.TremerTela(forcaTremor, duracaoTremor);
-            // The revive offer only when it can be paid
-            if (jogo.Cristais >= jogo.custoReviver) jogo.TelaDeAnuncio();
-            else jogo.FimDeJogo();
+            StartCoroutine(Morrer());
         }
         else
         {
