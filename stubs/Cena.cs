@@ -31,7 +31,7 @@ namespace UnityEngine
             Time.unscaledDeltaTime = segundos;
             Time.deltaTime = segundos * Time.timeScale;
             relogio += Time.deltaTime;
-            List<MonoBehaviour> scripts = Objetos().SelectMany(g => g.componentes.OfType<MonoBehaviour>()).ToList();
+            List<MonoBehaviour> scripts = Componentes<MonoBehaviour>();
             List<Coroutine> pendentes = rotinas.ToList();
             foreach (MonoBehaviour s in scripts)
                 if (Vivo(s) && !s.iniciado)
@@ -43,20 +43,21 @@ namespace UnityEngine
                 if (Vivo(s)) Chamar(s, "Update");
             foreach (Coroutine r in pendentes)
                 if (r.parada || !r.dono.gameObject.activeInHierarchy || !r.rotina.MoveNext()) rotinas.Remove(r);
-            foreach (TrailRenderer rastro in Objetos().SelectMany(g => g.componentes.OfType<TrailRenderer>())) rastro.Registrar(relogio);
+            foreach (TrailRenderer rastro in Componentes<TrailRenderer>()) rastro.Registrar(relogio);
             // Triggers come from the physics step, which a stopped time scale does not run.
             if (Time.deltaTime > 0) Gatilhos();
         }
 
         static void Gatilhos()
         {
-            List<Collider> ativos = Objetos().SelectMany(g => g.componentes.OfType<Collider>()).ToList();
+            List<Collider> ativos = Componentes<Collider>();
             var agora = new HashSet<(Collider, Collider)>();
             foreach (Collider a in ativos)
             {
                 List<MonoBehaviour> ouvintes = a.gameObject.componentes.OfType<MonoBehaviour>()
                     .Where(s => Metodo(s, "OnTriggerEnter") != null).ToList();
-                foreach (Collider b in ouvintes.Count == 0 ? new List<Collider>() : ativos)
+                if (ouvintes.Count == 0) continue;
+                foreach (Collider b in ativos)
                 {
                     if (b == a || !a.Sobrepoe(b)) continue;
                     agora.Add((a, b));
@@ -67,6 +68,9 @@ namespace UnityEngine
             }
             toques = agora;
         }
+
+        /// <summary>The components of type T on the scene's active objects.</summary>
+        internal static List<T> Componentes<T>() => Objetos().SelectMany(g => g.componentes.OfType<T>()).ToList();
 
         internal static IEnumerable<GameObject> Objetos()
         {

@@ -61,7 +61,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type tipo)
         {
-            var achados = Cena.Objetos().SelectMany(g => g.componentes).Where(tipo.IsInstanceOfType).ToArray();
+            var achados = Cena.Componentes<Component>().Where(tipo.IsInstanceOfType).ToArray();
             var lista = (Object[])Array.CreateInstance(tipo, achados.Length);
             achados.CopyTo(lista, 0);
             return lista;
