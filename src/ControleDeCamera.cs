@@ -17,7 +17,7 @@ public class ControleDeCamera : MonoBehaviour
         {
             main = this;
         }
-        else
+        else if (main != this)
         {
             Destroy(gameObject);
         }

@@ -239,10 +239,9 @@ public class GameManager : MonoBehaviour
             Debug.Log("Isso nao deveria acontecer...");
             return;
         }
-        // The map is cleared and the checkpoint restored before the cost is charged and the level
-        // rebuilt from the checkpoint level.
+        // The map is cleared before the cost is charged and the level rebuilt from the checkpoint
+        // level. The checkpoint is restored after IniciarLevel, which sets the mode's speed.
         LimparMapa();
-        CarregarCheckpoint();
         Cristais -= custoReviver;
         vidasGanhas++;
 
@@ -259,6 +258,7 @@ public class GameManager : MonoBehaviour
         custoReviver = tabelaCustoReviver[indexRevive];
 
         IniciarLevel(checkpoint);
+        CarregarCheckpoint();
         Jogador.main.RecomecarJogo();
         GerarTodosBlocos();
         DespausarJogo();
@@ -278,13 +278,13 @@ public class GameManager : MonoBehaviour
         CristaisPerdidos = 0;
         Distancia = 0;
         LevelJogador = 0;
-        MarcarCheckpoint();
 
         corAtual = GerarCor();
         indexCorAtual = 0;
 
         IniciarLevel(levelInicial);
         Jogador.main.NovoJogo();
+        MarcarCheckpoint(); // After the player has taken the mode's speed
         GerarTodosBlocos();
         DespausarJogo();
     }

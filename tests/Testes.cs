@@ -168,6 +168,11 @@ public class TestesDaCorrida : TesteDeCena
         Assert.Equal(Cenario.posicaoCamera, ControleDeCamera.main.transform.localPosition);
         Assert.NotNull(Janela("Anuncio"));
 
+        // The main camera, disabled and enabled again, stays
+        ControleDeCamera.main.gameObject.SetActive(false);
+        ControleDeCamera.main.gameObject.SetActive(true);
+        Assert.True(ControleDeCamera.main);
+
         // The first revive is free; the next costs 2, more than the crystals left
         cena.Executar("reviver");
         jogo.Cristais = 0;
@@ -194,6 +199,7 @@ public class TestesDaCorrida : TesteDeCena
         Jogar();
         RodarAte(() => jogo.LevelJogador == 1);
         int distanciaCheckpoint = jogo.Distancia;
+        float velocidadeCheckpoint = jogador.velocidade;
         Bater();
         int cristais = jogo.Cristais = 20;
         // The table is { 1, 2, 3 }: the first revive is free, then entries 1, 2 and the last again
@@ -203,6 +209,7 @@ public class TestesDaCorrida : TesteDeCena
             cena.Executar("reviver");
             Assert.Equal(cristais -= custo, jogo.Cristais);
             Assert.Equal(distanciaCheckpoint, jogo.Distancia);
+            Assert.Equal(velocidadeCheckpoint, jogador.velocidade);
             Assert.Equal(1, jogo.LevelConstruido);
             Assert.Equal(GameManager.quantidadeMaximaDeBlocos, cena.Blocos().Count);
             Assert.True(jogador.vivo);
@@ -214,6 +221,13 @@ public class TestesDaCorrida : TesteDeCena
         cena.Executar("reviver");
         Assert.NotNull(Janela("Fim de Jogo"));
         Assert.Equal(0, jogo.checkpoint);
+
+        // A new run's checkpoint holds the mode's speed, not the last run's
+        cena.Executar("menu");
+        Jogar();
+        Bater();
+        cena.Executar("reviver");
+        Assert.Equal(modo.velocidadeInicial, jogador.velocidade);
     }
 
     [Fact]
