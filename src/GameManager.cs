@@ -425,22 +425,12 @@ public class GameManager : MonoBehaviour
         novoBloco.transform.position += new Vector3(0, 0, espacamento);
 
         // Cor do bloco efeito visual
-        Gradient gradientePlataformas;
-        Gradient gradienteObstaculos;
-        int distanciaGradiente;
-
-        gradientePlataformas = modos[modoAtual].gradientePlataformas;
-        distanciaGradiente = modos[modoAtual].distanciaGradiente;
-
         // indexCorAtual is a float, so this division is not integer division. With
         // distanciaGradiente 20, the sixth block evaluates at 5/20 = 0.25. The index stops growing
         // at distanciaGradiente, so later blocks stay at the gradient's end colour.
-        Color cor = gradientePlataformas.Evaluate(indexCorAtual / modos[modoAtual].distanciaGradiente);
-        
-        gradienteObstaculos = modos[modoAtual].gradienteObstaculos;
-
-        Color corObstaculos = gradienteObstaculos.Evaluate(indexCorAtual / modos[modoAtual].distanciaGradiente);
-        if (indexCorAtual < distanciaGradiente)
+        Color cor = modos[modoAtual].gradientePlataformas.Evaluate(indexCorAtual / modos[modoAtual].distanciaGradiente);
+        Color corObstaculos = modos[modoAtual].gradienteObstaculos.Evaluate(indexCorAtual / modos[modoAtual].distanciaGradiente);
+        if (indexCorAtual < modos[modoAtual].distanciaGradiente)
         {
             indexCorAtual++;
         }
@@ -498,8 +488,7 @@ public class GameManager : MonoBehaviour
             // This runs before the caller instantiates the block, so the crystal spacing chosen
             // for that block already uses the new LevelConstruido.
             ProximoLevelConstrucao();
-            LayoutBloco layoutEscolhido = modos[modoAtual].EscolherLayout(LevelConstruido, false, true);
-            return layoutEscolhido;
+            return modos[modoAtual].EscolherLayout(LevelConstruido, false, true);
         }
     }
     void ProximoLevelConstrucao()
